@@ -232,7 +232,7 @@ public class GrappleMoon : BaseMoon
                         grappleReachedEdge = 1;
                     }
                 }
-                else if (transform.position.x > 12f)
+                else if (transform.position.x < -12f)
                 {
                     if (grappleReachedEdge == 1)
                     {

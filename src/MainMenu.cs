@@ -133,9 +133,9 @@ public class MainMenu : MenuBase
         }
 
         AudioController.StopMusic(0.02f);
-        // The intro voice plays only on the first start in a session with the Tomato theme; later
+        // The intro voice plays only on the first start in a session with the normal theme; later
         // starts play the theme's vocoder clip.
-        if (firstPlay && ThemeManager.Theme == ThemeManager.Themes.Tomato)
+        if (firstPlay && ThemeManager.Theme == Theme.Normal)
         {
             AudioController.Play("IntroVoice");
             firstPlay = false;

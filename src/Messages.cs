@@ -34,6 +34,7 @@ public class Messages : MonoSingleton<Messages>
 	public static void CreateRateMessage(string title, string message, string url, System.Action<string> callbackRate)
 	{
 		Instance.rateCallback = callbackRate;
+		RatePopUp.Show(title, message, url, Instance.OnRatePopUpClose);
 	}
 	
 	void OnRatePopUpClose(CEvent e)

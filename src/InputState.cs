@@ -1,0 +1,7 @@
+public enum InputState
+{
+    None,
+    Pressed,
+    Held,
+    Released
+}

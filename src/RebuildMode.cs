@@ -1,0 +1,6 @@
+public enum RebuildMode
+{
+    RebuildAll,
+    PointAdded,
+    MoveLastVertices
+}
