@@ -91,7 +91,7 @@ public class BaseMoon : BaseEntity
 			else
 			{
 				if (wasPrevious && d > smallestDist + 10f / 4) continue;
-				if (d > smallestDist) continue;
+				if (!wasPrevious && d > smallestDist) continue;
 			}
 
 			if (avoidCollosions && Vector3.Distance(position + velocity.normalized * d, bodies[i].transform.position) <= 1f + bodies[i].Size * 0.5f)

@@ -115,7 +115,7 @@ public class Trail : BaseEntity
         {
             // Adds only the points past those already in the mesh; vertices.Count / 2 is the
             // number of points already built.
-            for (int i = vertices.Count / 2; i < count - 1; i++)
+            for (int i = vertices.Count / 2; i < count; i++)
             {
                 index = (startIndex + i) % maxPoints;
                 vertices.Insert(0, points[index].position + transform.right * width * 0.5f);
