@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using Example;
 using UnityEngine;
@@ -21,6 +23,8 @@ namespace Tests
 
         protected Game()
         {
+            // The remote ads flag is asked of a closed local port unless a test serves it: no outside address is called.
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
             Restart();
         }
 
