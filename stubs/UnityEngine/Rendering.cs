@@ -233,24 +233,6 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        public Color GetPixel(int x, int y)
-        {
-            if (width == 0 || height == 0)
-                return Color.clear;
-            if (wrapMode == TextureWrapMode.Repeat)
-            {
-                x = ((x % width) + width) % width;
-                y = ((y % height) + height) % height;
-            }
-            else
-            {
-                x = x < 0 ? 0 : x >= width ? width - 1 : x;
-                y = y < 0 ? 0 : y >= height ? height - 1 : y;
-            }
-            int i = (y * width + x) * 4;
-            return new Color(pixels[i] / 255f, pixels[i + 1] / 255f, pixels[i + 2] / 255f, pixels[i + 3] / 255f);
-        }
-
         public byte[] EncodeToPNG()
         {
             // PNG rows run top-down, the texture's bottom-up.
@@ -472,7 +454,6 @@ namespace UnityEngine
         [NonSerialized] private float startTime;
 
         public bool isStopped { get { return !played || Time.time - startTime >= duration; } }
-        public bool isPlaying { get { return !isStopped; } }
 
         public void Play(bool withChildren = true)
         {
@@ -550,7 +531,6 @@ namespace UnityEngine
     /// </summary>
     public static class GL
     {
-        public const int LINES = 1;
         public const int QUADS = 7;
 
         internal static int lastMode;

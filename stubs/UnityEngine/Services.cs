@@ -47,57 +47,30 @@ namespace UnityEngine
                 string[] parts = line.Split('\t');
                 if (parts.Length != 3)
                     continue;
-                string key = Unescape(parts[0]);
+                string key = parts[0];
                 int i;
                 float f;
                 if (parts[1] == "int" && int.TryParse(parts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
                     loaded[key] = i;
                 else if (parts[1] == "float" && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out f))
                     loaded[key] = f;
-                else if (parts[1] == "string")
-                    loaded[key] = Unescape(parts[2]);
             }
             return loaded;
         }
 
-        public static void Save()
+        private static void Save()
         {
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> pair in Values)
             {
-                string type = pair.Value is int ? "int" : pair.Value is float ? "float" : "string";
+                string type = pair.Value is int ? "int" : "float";
                 string value = pair.Value is float ? ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture)
-                    : pair.Value is int ? ((int)pair.Value).ToString(CultureInfo.InvariantCulture)
-                    : Escape((string)pair.Value);
-                text.Append(Escape(pair.Key)).Append('\t').Append(type).Append('\t').Append(value).Append('\n');
+                    : ((int)pair.Value).ToString(CultureInfo.InvariantCulture);
+                text.Append(pair.Key).Append('\t').Append(type).Append('\t').Append(value).Append('\n');
             }
             string dir = Path.GetDirectoryName(Path.GetFullPath(FilePath));
             Directory.CreateDirectory(dir);
             File.WriteAllText(FilePath, text.ToString(), new UTF8Encoding(false));
-        }
-
-        private static string Escape(string s)
-        {
-            return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-        }
-
-        private static string Unescape(string s)
-        {
-            StringBuilder b = new StringBuilder(s.Length);
-            for (int i = 0; i < s.Length; i++)
-            {
-                char c = s[i];
-                if (c == '\\' && i + 1 < s.Length)
-                {
-                    char n = s[++i];
-                    b.Append(n == 't' ? '\t' : n == 'n' ? '\n' : n == 'r' ? '\r' : n);
-                }
-                else
-                {
-                    b.Append(c);
-                }
-            }
-            return b.ToString();
         }
 
         private static void Set(string key, object value)
@@ -138,32 +111,6 @@ namespace UnityEngine
             Set(key, value);
         }
 
-        public static string GetString(string key)
-        {
-            return GetString(key, string.Empty);
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Set(key, value ?? string.Empty);
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
     }
 
     public static class Debug

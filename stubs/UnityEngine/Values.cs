@@ -138,24 +138,6 @@ namespace UnityEngine
             }
             return keys[keys.Length - 1].value;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        // Smoothstep between the two keys, sampled into short straight pieces.
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            const int steps = 32;
-            Keyframe[] k = new Keyframe[steps + 1];
-            for (int i = 0; i <= steps; i++)
-            {
-                float s = (float)i / steps;
-                k[i] = new Keyframe(timeStart + (timeEnd - timeStart) * s, valueStart + (valueEnd - valueStart) * s * s * (3f - 2f * s));
-            }
-            return new AnimationCurve(k);
-        }
     }
 
     public static class Random
@@ -165,11 +147,6 @@ namespace UnityEngine
         public static void InitState(int seed)
         {
             rng = new System.Random(seed);
-        }
-
-        internal static void EngineReset()
-        {
-            InitState(0);
         }
 
         /// <summary>
