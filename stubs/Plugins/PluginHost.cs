@@ -85,9 +85,9 @@ public static class PluginHost
     /// </summary>
     internal static void Later(Action action)
     {
-        // A runner destroyed with its scene, or left out of a scene the engine was reset from, is replaced;
-        // queued answers stay, and any stamped with a frame from before a reset become due on the next frame.
-        if (runner == null || UnityEngine.Object.FindObjectOfType<PluginFrameRunner>() != runner)
+        // A runner destroyed with its scene is replaced; queued answers stay, and any stamped with a frame
+        // from before a reset become due on the next frame.
+        if (runner == null)
         {
             GameObject holder = new GameObject("PluginHost");
             holder.hideFlags = HideFlags.HideInHierarchy;
