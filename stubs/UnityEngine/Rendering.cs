@@ -469,13 +469,13 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// No animation is played.
+    /// </summary>
     public class Animator : Behaviour
     {
-        [NonSerialized] internal string stateName;
-
         public void Play(string stateName)
         {
-            this.stateName = stateName;
         }
     }
 
@@ -533,16 +533,11 @@ namespace UnityEngine
     {
         public const int QUADS = 7;
 
-        internal static int lastMode;
         internal static List<Vector3> lastBatch = new List<Vector3>();
-        internal static Color color = new Color(1f, 1f, 1f, 1f);
-        internal static int matrixDepth;
-        private static int mode;
         private static List<Vector3> batch = new List<Vector3>();
 
         public static void Begin(int mode)
         {
-            GL.mode = mode;
             batch.Clear();
         }
 
@@ -550,9 +545,7 @@ namespace UnityEngine
         {
             List<Vector3> done = batch;
             batch = lastBatch;
-            batch.Clear();
             lastBatch = done;
-            lastMode = mode;
         }
 
         public static void Vertex(Vector3 v)
@@ -562,17 +555,14 @@ namespace UnityEngine
 
         public static void Color(Color c)
         {
-            color = c;
         }
 
         public static void PushMatrix()
         {
-            matrixDepth++;
         }
 
         public static void PopMatrix()
         {
-            matrixDepth--;
         }
     }
 

@@ -13,19 +13,12 @@ public class UIPanel : MonoBehaviour
 
     public float alpha = 1f;
 
-    [NonSerialized]
-    private List<UIWidget> widgetList = new List<UIWidget>();
-
     /// <summary>
     /// The widgets under this panel, inactive ones too, looked up afresh on each read.
     /// </summary>
     public List<UIWidget> widgets
     {
-        get
-        {
-            RefreshWidgets();
-            return widgetList;
-        }
+        get { return new List<UIWidget>(GetComponentsInChildren<UIWidget>(true)); }
     }
 
     /// <summary>
@@ -35,19 +28,12 @@ public class UIPanel : MonoBehaviour
     {
     }
 
-    private void RefreshWidgets()
-    {
-        widgetList.Clear();
-        widgetList.AddRange(GetComponentsInChildren<UIWidget>(true));
-    }
-
     private void OnEnable()
     {
         if (!list.Contains(this))
         {
             list.Add(this);
         }
-        RefreshWidgets();
     }
 
     private void OnDisable()
