@@ -55,10 +55,12 @@ namespace Example
         }
 
         /// <summary>
-        /// The device's back key, down for one frame.
+        /// The device's back key: closes an open dialog, else is down for one frame.
         /// </summary>
         public static void Back()
         {
+            if (PluginHost.CancelDialog())
+                return;
             EngineHost.SetKey(KeyCode.Escape, true);
             Frames(1);
             EngineHost.SetKey(KeyCode.Escape, false);

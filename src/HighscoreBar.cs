@@ -18,7 +18,7 @@ public class HighscoreBar : BaseEntity {
 	public void Init(float height){
 		startHeight.y = targetHeight.y = height;
 		transform.localPosition = startHeight;
-		if(height <= 0f) gameObject.SetActive(false);
+		gameObject.SetActive(height > 0f);
 	}
 
 	void Update(){

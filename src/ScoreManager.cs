@@ -22,6 +22,7 @@ public class ScoreManager : MonoSingleton<ScoreManager>
     {
         base.Awake();
         Instance = this;
+        Reset();
     }
 
     /// <summary>

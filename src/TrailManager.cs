@@ -65,7 +65,7 @@ public class TrailManager : BaseEntity
         for (int i = 0; i < trails.Length; i++)
         {
             // A negative time clears the TrailRenderer history; the original time is put back one
-            // frame later.
+            // frame later, unless a new time was set in between.
             trails[i].time = -1;
         }
 
@@ -73,7 +73,8 @@ public class TrailManager : BaseEntity
 
         for (int i = 0; i < trails.Length; i++)
         {
-            trails[i].time = t;
+            if (trails[i].time == -1)
+                trails[i].time = t;
         }
         ResetColors();
     }

@@ -163,6 +163,9 @@ namespace Tests
             Assert.StartsWith("Purchase Failed:", PluginHost.OpenDialog);
             Assert.False(Settings.Premium);
 
+            Click("ToggleLineLife");
+            Assert.True(PluginHost.Answer("Close"));
+
             Restart();
             Click("OpenSettings");
             Assert.False(Settings.AudioOn);
@@ -170,6 +173,8 @@ namespace Tests
             Restart();
             Click("StartLevel");
             Assert.True(Settings.AudioOn);
+            Frames(120);
+            Assert.All(Moon.GetComponentInChildren<TrailManager>().trails, trail => Assert.Equal(10, trail.time));
         }
 
         [Fact]
@@ -211,7 +216,11 @@ namespace Tests
             Program.Back();
             FramesUntil(() => Screen(UIMenus.MainMenu).State == ScreenState.Open);
             Click("OpenSettings");
-            FramesUntil(() => Screen(UIMenus.Settings).State == ScreenState.Open);
+            Click("ToggleLineLife");
+            Program.Back();
+            Assert.Null(PluginHost.OpenDialog);
+            Frames(60);
+            Assert.Equal(UIMenus.Settings, UIStateManager.CurrentMenu);
             Program.Back();
             FramesUntil(() => Screen(UIMenus.MainMenu).State == ScreenState.Open);
             Assert.False(EngineHost.QuitRequested);
@@ -305,6 +314,16 @@ namespace Tests
             ScoreManager.Reset();
             Assert.Equal(300, ScoreManager.DistanceHighscore);
             Assert.Equal(900, ScoreManager.TotalDistance);
+
+            Restart();
+            Play();
+            HighscoreBar best = LevelManager.Instance.bestDistance;
+            Assert.True(best.gameObject.activeSelf);
+            Assert.Equal(300, best.transform.localPosition.y);
+            Program.Back();
+            Frames(90);
+            Assert.Equal(300, best.transform.localPosition.y);
+            Assert.Equal(ScoreManager.Distance, LevelManager.Instance.lastDistance.transform.localPosition.y, 3);
         }
     }
 }
