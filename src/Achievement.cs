@@ -45,6 +45,8 @@ class Achievement
 	{
 		if (!setIfLower && inValue < val)
 			return;
+		if (!locked && inValue >= maxValue)
+			return;
 		val = inValue;
 		if (val >= maxValue)
 			Unlock();

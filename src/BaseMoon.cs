@@ -68,7 +68,7 @@ public class BaseMoon : BaseEntity
 		Debug.Log(a * Mathf.Rad2Deg + " : " + v * Mathf.Rad2Deg);
 		a = (a + Mathf.PI) % Mathf.PI;
 		v = (v + Mathf.PI) % Mathf.PI;
-		return Mathf.Abs(a - v) < PerpendicularAngleThreshold;
+		return Mathf.Abs(a - v) < PerpendicularAngleThreshold || Mathf.Abs(a - v) > Mathf.PI - PerpendicularAngleThreshold;
 	}
 	
 	public CelestialBody GetClosestCelestialBody(Vector3 position, Vector3 velocity, float maxDistance, bool avoidCollosions = false, CelestialBody previous = null)

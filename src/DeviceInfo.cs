@@ -25,8 +25,8 @@ public static class DeviceInfo
 #endif
 
         ScreenRatio = (float)Screen.height / Screen.width;
-        IsPortraitDisplay = ScreenRatio < 1;
+        IsPortraitDisplay = ScreenRatio > 1;
 
-        if (IsPortraitDisplay) { ScreenRatio = 1 / ScreenRatio; }
+        if (!IsPortraitDisplay) { ScreenRatio = 1 / ScreenRatio; }
     }
 }

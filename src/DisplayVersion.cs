@@ -9,8 +9,6 @@ public class DisplayVersion : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        Destroy(this.gameObject);
-        
         label = GetComponent<UILabel>();
         // Formats the number 1 with up to two decimals, so the label reads "v1".
         label.text = "v" + 1f.ToString("0.##");

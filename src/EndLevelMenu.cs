@@ -213,7 +213,11 @@ public class EndLevelMenu : MenuBase
     public void Share()
     {
         // Needs shareImage to be set; it is only assigned in ScreenOpened from the last
-        // screenshot.
+        // screenshot, so with none there is nothing to share.
+        if (shareImage == null)
+        {
+            return;
+        }
         byte[] image = shareImage.EncodeToPNG();
         Debug.Log("Captured image byte length: " + image.Length);
 		SharingHack.Instance.shareTexture = shareImage;
@@ -226,6 +230,10 @@ public class EndLevelMenu : MenuBase
 
     public void SaveToCameraRoll()
     {
+        if (shareImage == null)
+        {
+            return;
+        }
 		SharingHack.Instance.shareTexture = shareImage;
         SharingHack.Instance.SaveToPhotoGallery();
         SetInput(true);

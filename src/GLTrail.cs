@@ -26,7 +26,7 @@ public class GLTrail : BaseEntity
     {
         get
         {
-            return endIndex == startIndex - 1 ? maxPoints : endIndex - startIndex;
+            return endIndex == startIndex - 1 ? maxPoints - 1 : endIndex - startIndex;
         }
     }
 
@@ -57,6 +57,14 @@ public class GLTrail : BaseEntity
         instanceMaterial = new Material(material);
         trailObj.renderer.material = instanceMaterial;
         trailObj.hideFlags = HideFlags.HideInHierarchy;
+    }
+
+    void OnDestroy()
+    {
+        // The hidden trail object and the material copies are not children, so they go here.
+        Destroy(trailObj);
+        Destroy(instanceMaterial);
+        Destroy(lineMaterial);
     }
 
     private struct Point

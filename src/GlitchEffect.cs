@@ -23,6 +23,7 @@ public class GlitchEffect : MonoBehaviour
 			enabled = false;
 		}
 		normalizedRect = new Rect(0f, 0f, 1f, 1f);
+		shaderCullingMask = camera.cullingMask;
 	}
 
 	public void OnEnable()
@@ -45,8 +46,9 @@ public class GlitchEffect : MonoBehaviour
 	{
 		glitchMaterial.mainTexture = null;
 		camera.targetTexture = null;
-		// Only the camera component is passed here, so its hidden GameObject stays behind.
-		DestroyObject(shaderCamera);
+		// The hidden camera goes with its GameObject, and the render texture made at enable goes too.
+		DestroyObject(shaderCamera.gameObject);
+		DestroyObject(replaceRenderTexture);
 	}
 
 	public void OnPreRender()
@@ -59,7 +61,7 @@ public class GlitchEffect : MonoBehaviour
 		shaderCamera.renderingPath = RenderingPath.Forward;
 		shaderCamera.targetTexture = replaceRenderTexture;
 		shaderCamera.rect = normalizedRect;
-		// shaderCullingMask is never assigned, so it stays zero.
+		// shaderCullingMask is this camera's mask as read at Start.
 		shaderCamera.cullingMask = shaderCullingMask;
 		shaderCamera.RenderWithShader(glitchReplaceShader, "RenderType");
 	}

@@ -206,9 +206,8 @@ public class GrappleMoon : BaseMoon
             }
 
             // Angle swept since latching, in radians; more than PI counts as a half turn, more
-            // than 10 PI as five full turns. With clockwise spin lockedSpeed is negative, so this
-            // total only falls.
-            fullRotations += lockedSpeed * Time.fixedDeltaTime;
+            // than 10 PI as five full turns. The speed's size is added, so both spins count.
+            fullRotations += Mathf.Abs(lockedSpeed) * Time.fixedDeltaTime;
             if (fullRotations > Mathf.PI * 10)
             {
                 AchievementManager.UnlockAchievement(Achievements.Overnoded);
@@ -343,6 +342,7 @@ public class GrappleMoon : BaseMoon
         {
             consecutiveNodes = 0;
         }
+        lastNodeID = target.index;
 
         orbitCentre = grappleTarget.transform.position;
         LockedInOrbit = true;

@@ -133,7 +133,7 @@ public class ScoresAndAchievements : MonoSingleton<ScoresAndAchievements>
 	void LocalShowLeaderboards(string something)
 	{
 		GPGManager.authenticationSucceededEvent -= Instance.LocalShowLeaderboards;
-		PlayGameServices.showLeaderboard("LEADERBOARD_ID_BEST_DISTANCE");
+		PlayGameServices.showLeaderboard(LeaderboardManager.GetLeaderboardID(Leaderboards.BestDistance));
 	}
 	
 	public static void SetLeaderboardScore(string leaderboardID, int score)

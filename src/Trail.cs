@@ -61,6 +61,13 @@ public class Trail : BaseEntity
         trailObj.hideFlags = HideFlags.HideInHierarchy;
     }
 
+    void OnDestroy()
+    {
+        // The hidden trail object and the material copy are not children, so they go here.
+        Destroy(trailObj);
+        Destroy(instanceMaterial);
+    }
+
     void Update()
     {
         finishedEmitting = false;

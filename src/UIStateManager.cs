@@ -124,9 +124,9 @@ public class UIStateManager : MonoSingleton<UIStateManager>
 
     public static void SwitchScreen(UIMenus newState)
     {
-        // Asking again for the current or pending screen is ignored, which keeps a running fade
-        // from restarting.
-        if (Instance.currentMenu == newState || Instance.nextMenu == newState)
+        // Asking again for the pending screen, or for the current one when no switch is under way,
+        // is ignored, which keeps a running fade from restarting.
+        if (Instance.nextMenu == newState || (Instance.currentMenu == newState && Instance.nextMenu == UIMenus.None))
         {
             return;
         }

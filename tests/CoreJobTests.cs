@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Example;
 using Prime31;
 using UnityEngine;
@@ -22,6 +23,11 @@ namespace Tests
             Tap();
         }
 
+        private static object MoonField(string name)
+        {
+            return typeof(GrappleMoon).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Moon);
+        }
+
         private static CelestialBody Body(float x, float y)
         {
             CelestialBody body = (CelestialBody)LevelManager.Instance.celestialBodyPool.GetFromPool(new Vector3(x, y, 0), LevelManager.Instance.transform);
@@ -42,6 +48,7 @@ namespace Tests
             Assert.True(PlayGameServices.isSignedIn());
             Assert.True(BillingHack.isInited);
             Assert.True(AdMobAndroid.bannerShowing);
+            Assert.Equal("v1", System.Array.Find(UICamera.list[0].GetComponentsInChildren<UILabel>(), l => l.name == "Version").text);
         }
 
         [Fact]
@@ -74,6 +81,7 @@ namespace Tests
             CelestialBody planet = Bodies[0];
             EngineHost.SetTouch(true);
             FramesUntil(() => Moon.LockedInOrbit, 300);
+            FramesUntil(() => (bool)MoonField("didFullRotation"), 120);
             float radius = Vector3.Distance(Moon.transform.position, planet.transform.position);
             Vector3 before = Moon.transform.position;
             for (int i = 0; i < 6; i++)
@@ -95,6 +103,15 @@ namespace Tests
             Frames(6);
             Assert.False(Moon.LockedInOrbit);
             Assert.InRange(Vector3.Dot((Moon.transform.position - released).normalized, Moon.velocity.normalized), 0.999f, 1.001f);
+
+            // Latching onto the next planet in order counts one consecutive node.
+            CelestialBody next = Bodies.Find(b => b.index == planet.index + 1);
+            Vector3 along = Moon.velocity.normalized;
+            Moon.transform.position = next.transform.position - along * 4 + Vector3.Cross(along, Vector3.forward) * 3;
+            Frames(10);
+            EngineHost.SetTouch(true);
+            FramesUntil(() => Moon.LockedInOrbit, 60);
+            Assert.Equal(1, (int)MoonField("consecutiveNodes"));
         }
 
         /// <summary>

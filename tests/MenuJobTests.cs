@@ -121,6 +121,17 @@ namespace Tests
             Assert.True(Program.Click("SaveToCameraRoll"));
             Assert.True(File.Exists(file));
             Assert.StartsWith("Image Saved:", PluginHost.OpenDialog);
+
+            // A new start has no screenshot yet: the end screen's buttons share and save nothing.
+            PluginHost.CancelDialog();
+            File.Delete(file);
+            Restart();
+            FramesUntil(() => Screen(UIMenus.MainMenu).State == ScreenState.Open);
+            UIStateManager.SwitchScreen(UIMenus.EndLevelScreen);
+            Click("Share");
+            Click("SaveToCameraRoll");
+            Assert.False(File.Exists(file));
+            Assert.Null(PluginHost.OpenDialog);
         }
 
         [Fact]

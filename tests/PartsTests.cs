@@ -204,12 +204,25 @@ namespace Tests
                 t.minVertexDistance = 0.1f;
             });
             DrawCorner(trail.transform);
-            List<Vector3> quads = (List<Vector3>)typeof(GL).GetField("lastBatch", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Assert.Equal(new[]
+            FieldInfo lastBatch = typeof(GL).GetField("lastBatch", BindingFlags.NonPublic | BindingFlags.Static);
+            Vector3[] quads =
             {
                 new Vector3(-0.5f, 1, 0), new Vector3(0.5f, 1, 0), new Vector3(0.5f, 4, 0), new Vector3(-0.5f, 4, 0),
                 new Vector3(-0.5f, 4, 0), new Vector3(0.5f, 4, 0), new Vector3(-2.5f, 4, 0), new Vector3(-3.5f, 4, 0)
-            }, quads);
+            };
+            Assert.Equal(quads, (List<Vector3>)lastBatch.GetValue(null));
+
+            // With room for three points the corner's third drops the first: one quad, none to the dropped point.
+            UnityEngine.Object.Destroy(trail.gameObject);
+            trail = Make<GLTrail>(t =>
+            {
+                t.material = new Material((Shader)null);
+                t.width = 1f;
+                t.minVertexDistance = 0.1f;
+                t.maxPoints = 3;
+            });
+            DrawCorner(trail.transform);
+            Assert.Equal(quads[4..], (List<Vector3>)lastBatch.GetValue(null));
         }
 
         [Fact]
@@ -304,6 +317,8 @@ namespace Tests
             Assert.Equal(0.008f, material.GetFloat("_GlitchMagnitude"));
             glitch.enabled = false;
             Assert.Null(material.mainTexture);
+            Frames(1);
+            Assert.True(target == null, "render texture kept");
         }
 
         [Fact]
