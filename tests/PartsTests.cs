@@ -197,12 +197,14 @@ namespace Tests
         [Fact]
         public void GLTrailDrawsAQuadPerSegment()
         {
-            GLTrail trail = Make<GLTrail>(t =>
+            Func<int, GLTrail> make = points => Make<GLTrail>(t =>
             {
                 t.material = new Material((Shader)null);
                 t.width = 1f;
                 t.minVertexDistance = 0.1f;
+                t.maxPoints = points;
             });
+            GLTrail trail = make(100);
             DrawCorner(trail.transform);
             FieldInfo lastBatch = typeof(GL).GetField("lastBatch", BindingFlags.NonPublic | BindingFlags.Static);
             Vector3[] quads =
@@ -214,13 +216,7 @@ namespace Tests
 
             // With room for three points the corner's third drops the first: one quad, none to the dropped point.
             UnityEngine.Object.Destroy(trail.gameObject);
-            trail = Make<GLTrail>(t =>
-            {
-                t.material = new Material((Shader)null);
-                t.width = 1f;
-                t.minVertexDistance = 0.1f;
-                t.maxPoints = 3;
-            });
+            trail = make(3);
             DrawCorner(trail.transform);
             Assert.Equal(quads[4..], (List<Vector3>)lastBatch.GetValue(null));
         }
