@@ -159,7 +159,7 @@ public class BaseMoon : BaseEntity
 
     void OnCollisionEnter(Collision c)
     {
-        if (c.gameObject.layer == 12)
+        if (c.gameObject.layer == Layers.Planet)
         {
             Kill(velocity);
         }
@@ -167,7 +167,7 @@ public class BaseMoon : BaseEntity
 	
 	protected virtual void OnTriggerEnter(Collider c)
 	{
-		if (c.gameObject.layer == 12)
+		if (c.gameObject.layer == Layers.Planet)
 		{
 			Kill(velocity);
 		}

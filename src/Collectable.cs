@@ -32,7 +32,7 @@ public class Collectable : BaseEntity
 	
 	protected virtual void OnTriggerEnter(Collider c)
 	{
-		if (c.gameObject.layer == 8)
+		if (c.gameObject.layer == Layers.Moon)
 		{
 			Colected();
 			c.GetComponent<BaseMoon>().CollectableCollected(this);

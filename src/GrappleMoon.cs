@@ -219,7 +219,7 @@ public class GrappleMoon : BaseMoon
 
             if (grappleReachedEdge != 10)
             {
-                if (transform.position.x > 12f)
+                if (transform.position.x > LevelManager.LevelBounds)
                 {
                     if (grappleReachedEdge == -1)
                     {
@@ -231,7 +231,7 @@ public class GrappleMoon : BaseMoon
                         grappleReachedEdge = 1;
                     }
                 }
-                else if (transform.position.x < -12f)
+                else if (transform.position.x < -LevelManager.LevelBounds)
                 {
                     if (grappleReachedEdge == 1)
                     {
