@@ -25,7 +25,7 @@ public class Ads : MonoSingleton<Ads>
     {
         // Only the first call takes effect; the IDs and the interstitial request are not repeated
         // later.
-        if (MonoSingleton<Ads>.Instance.initialised)
+        if (Instance.initialised)
             return;
 
         Debug.Log("Initialising ads");

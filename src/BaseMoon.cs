@@ -75,7 +75,7 @@ public class BaseMoon : BaseEntity
 	{
 		position += velocity * 0.25f;
 		
-		System.Collections.Generic.List<CelestialBody> bodies = MonoSingleton<LevelManager>.Instance.CelestialBodies;
+		System.Collections.Generic.List<CelestialBody> bodies = LevelManager.Instance.CelestialBodies;
 		CelestialBody closest = null;
 		float smallestDist = float.MaxValue;
 		bool wasPrevious = false;
@@ -130,9 +130,9 @@ public class BaseMoon : BaseEntity
 
     protected virtual void FixedUpdate()
     {
-        if (MonoSingleton<LevelManager>.Instance.vertCamera != null)
+        if (LevelManager.Instance.vertCamera != null)
         {
-            MonoSingleton<LevelManager>.Instance.vertCamera.SetHeight(transform.position.y, transform.position.x);
+            LevelManager.Instance.vertCamera.SetHeight(transform.position.y, transform.position.x);
         }
 
         if (Dead || Dying) return;

@@ -80,7 +80,7 @@ public class GrappleMoon : BaseMoon
             Destroy(trail);
         }
 
-        int type = (int)Settings.PlayerTrail;
+        int type = Settings.PlayerTrail;
 
         // Settings values outside the three prefab slots fall back to the first trail type.
         if (type < 0 || type >= 3)
@@ -147,9 +147,8 @@ public class GrappleMoon : BaseMoon
                     {
                         // lastGrappleTarget is passed so the body just latched is not picked again
                         // straight away.
-                        CelestialBody grapplable = GetClosestCelestialBody(transform.position, velocity, grappleRange, true, lastGrappleTarget);
-                        grappleTarget = grapplable;
-                        if (grapplable != null)
+                        grappleTarget = GetClosestCelestialBody(transform.position, velocity, grappleRange, true, lastGrappleTarget);
+                        if (grappleTarget != null)
                         {
                             // Reset so the first distance sample after hitting cannot count as
                             // moving away.
@@ -404,7 +403,7 @@ public class GrappleMoon : BaseMoon
         grapple.gameObject.SetActive(false);
         orbitCircle.renderer.enabled = false;
 
-        MonoSingleton<LevelManager>.Instance.MoonDied(transform.position, killNormal, grapple.renderer.color);
+        LevelManager.Instance.MoonDied(transform.position, killNormal, grapple.renderer.color);
         trail.JagTrails(killNormal);
         // distanceLastTouch stays 0 from Init until the first press, so this marks a run with no
         // input.

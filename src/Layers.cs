@@ -35,7 +35,7 @@ public static class Layers
 
     public static LayerMask ToLayerMask(params int[] layers)
     {
-        LayerMask mask = (LayerMask)0;
+        LayerMask mask = 0;
 
         for (int i = 0; i < layers.Length; i++)
         {
@@ -48,8 +48,7 @@ public static class Layers
     public static LayerMask ToLayerMask(int layer)
     {
         // No 0x1F mask here; C# still takes the shift count modulo 32 for int.
-        LayerMask mask = (LayerMask)(1 << layer);
-        return mask;
+        return 1 << layer;
     }
 
     public static void AddLayerToMask(ref LayerMask mask, params int[] layers)

@@ -107,10 +107,9 @@ public class LevelManager : MonoSingleton<LevelManager>
         moon = Instantiate(grapplemoonPrefab) as GrappleMoon;
         moon.grapple = Instantiate(grapplePrefab) as Grapple;
         //set up the gravity spheres
-        GravityWell wave = Instantiate(gravityRingPrefab) as GravityWell;
+        moon.orbitCircle = Instantiate(gravityRingPrefab) as GravityWell;
 
         moon.grapple.parent = moon.transform;
-        moon.orbitCircle = wave;
 
         //Planets
         CelestialBodies = new List<CelestialBody>();
@@ -209,22 +208,22 @@ public class LevelManager : MonoSingleton<LevelManager>
     public static void ResetLevel()
     {
         //take screenshot
-        MonoSingleton<LevelManager>.Instance.CaptureBestEvent();
+        Instance.CaptureBestEvent();
 
         //save height and scores
         EndLevelMenu.SetDistance(ScoreManager.Distance);
         ScoreManager.RecordScores();
-        MonoSingleton<LevelManager>.Instance.Init();
+        Instance.Init();
     }
 
     public static void StartLevel()
     {
         //initiate camera transition
-        MonoSingleton<LevelManager>.Instance.startGameTransitionTimer = 0.5f;
+        Instance.startGameTransitionTimer = 0.5f;
         // Input is cancelled for the same 0.5 s as the camera zoom so the starting tap does not
         // also act as a grapple.
         InputManager.CancelInput(0.5f);
-        MonoSingleton<LevelManager>.Instance.moon.Pause(false);
+        Instance.moon.Pause(false);
 
         ScoreManager.Reset();
         UIStateManager.SwitchScreen(UIMenus.GameScreen);
@@ -567,7 +566,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 
     public static Texture2D GetLastScreenshot()
     {
-        return MonoSingleton<LevelManager>.Instance.capturedImage;
+        return Instance.capturedImage;
     }
 
 
