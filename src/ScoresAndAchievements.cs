@@ -88,7 +88,7 @@ public class ScoresAndAchievements : MonoSingleton<ScoresAndAchievements>
 		}
 	}
 	
-	void LocalShowAchievements(string something)
+	void LocalShowAchievements(string result)
 	{
 		GPGManager.authenticationSucceededEvent -= Instance.LocalShowAchievements;
 		PlayGameServices.showAchievements();
@@ -130,7 +130,7 @@ public class ScoresAndAchievements : MonoSingleton<ScoresAndAchievements>
 		}
 	}
 	
-	void LocalShowLeaderboards(string something)
+	void LocalShowLeaderboards(string result)
 	{
 		GPGManager.authenticationSucceededEvent -= Instance.LocalShowLeaderboards;
 		PlayGameServices.showLeaderboard(LeaderboardManager.GetLeaderboardID(Leaderboards.BestDistance));
